@@ -1,0 +1,43 @@
+using System;
+
+[Serializable]
+public class DemoSceneCode : UnityEngine.MonoBehaviour
+{
+    public string[] EffectName;
+    public UnityEngine.Transform[] Effect;
+    public UnityEngine.GUIText Text1;
+    public int i;
+
+    public DemoSceneCode()
+    {
+        EffectName = new string[] { "Explosion1", "Explosion2", "Explosion3", "Explsoion4", "Explosion5", "Explosion6", "Explosion7", "Explosion8", "Explosion9", "Explosion10" };
+        Effect = new UnityEngine.Transform[53];
+    }
+
+    public virtual void Start()
+    {
+        UnityEngine.Transform spawnedEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+    }
+
+    public virtual void Update()
+    {
+        Text1.text = (i + 1) + ":" + EffectName[i];
+        if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Z))
+        {
+            if (i <= 0) i = 9;
+            else i--;
+            UnityEngine.Transform previousEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+        }
+        if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.X))
+        {
+            if (i < 9) i++;
+            else i = 0;
+            UnityEngine.Transform nextEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+        }
+
+        if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.C))
+        {
+            UnityEngine.Transform replayedEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+        }
+    }
+}
