@@ -10,7 +10,7 @@ public class DemoSceneCode : UnityEngine.MonoBehaviour
 
     public DemoSceneCode()
     {
-        EffectName = new string[] { "Explosion1", "Explosion2", "Explosion3", "Explsoion4", "Explosion5", "Explosion6", "Explosion7", "Explosion8", "Explosion9", "Explosion10" };
+        EffectName = new string[] { "Explosion1", "Explosion2", "Explosion3", "Explosion4", "Explosion5", "Explosion6", "Explosion7", "Explosion8", "Explosion9", "Explosion10" };
         Effect = new UnityEngine.Transform[53];
     }
 

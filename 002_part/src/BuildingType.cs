@@ -1,0 +1,11 @@
+public enum BuildingType
+{
+    CommandCenter,
+    Barracks,
+    EnergyBlock,
+    Warehouse,
+    LightCannon,
+    MissileTurretSmall,
+    MissileTurretMedium,
+    Count
+}

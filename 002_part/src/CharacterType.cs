@@ -1,0 +1,6 @@
+public enum CharacterType
+{
+    Land,
+    Air,
+    LandAndAir
+}

@@ -1,0 +1,6 @@
+public enum eSelection
+{
+    Selected,
+    Deselected,
+    Grabbed
+}
