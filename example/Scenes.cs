@@ -139,8 +139,7 @@ public static class Scenes
 
         RocketPrefab = Prefab(Make("Rocket", null, typeof(Rocket)));
         Rocket rocket = RocketPrefab.GetComponent<Rocket>();
-        rocket.Damage = 25;
-        rocket.Radius = 1.5f;
+        rocket.Damage = 20;
         GameObject vanguard = Vanguard("Vanguard", 0);
         GameObject assaultMech = AssaultMech("AssaultMech", 0);
         var enemies = new List<GameObject> { Vanguard("EnemyVanguard", 1), AssaultMech("EnemyAssaultMech", 1), AirFighter() };
@@ -199,7 +198,7 @@ public static class Scenes
     {
         Character ch = Unit(name, team, 2, typeof(Movable), typeof(Animator), typeof(AssaultMech));
         ch.Range = 4;
-        ch.Damage = 10;
+        ch.Damage = 5;
         ch.EnergyCost = 120;
         ch.SupplyCost = 4;
         ch.CanAttack = CharacterType.LandAndAir;

@@ -32,6 +32,23 @@ public abstract class Game : IDisposable
     // The line of `show` for the object at that path.
     protected string Shown(string path) => Commands.Run("show").Split('\n').FirstOrDefault(l => l.StartsWith(path + " "));
 
+    protected static void Level(int level = 1) => Scenes.Load(level.ToString());
+
+    // Opens the build panel (the BuildButton's target), picks the prefab, places it and waits.
+    protected GameObject Build(string prefab, int x, int z, float wait = 2.5f)
+    {
+        Play("call BuildPanel SetActive true", "call BuildPanel Select " + prefab, $"click {x} 0 {z}", "wait " + wait);
+        return Host.Objects.LastOrDefault(o => o.name == prefab + "(Clone)");
+    }
+
+    // A unit that joins the game as CallWave adds its enemies.
+    protected static GameObject Add(string prefab, float x, float z)
+    {
+        var go = (GameObject)UnityEngine.Object.Instantiate(Scenes.Prefabs[prefab], new Vector3(x, 0, z), Quaternion.identity);
+        Manager.AddObject(go);
+        return go;
+    }
+
     protected static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     protected static GameManager Manager => GameManager.Instance;
