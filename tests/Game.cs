@@ -49,6 +49,13 @@ public abstract class Game : IDisposable
         return go;
     }
 
+    // A click on the top of the object's box.
+    protected static string ClickOn(GameObject go)
+    {
+        Bounds b = go.GetComponent<Collider>().bounds;
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0} {1} {2}", b.center.x, b.max.y, b.center.z);
+    }
+
     protected static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     protected static GameManager Manager => GameManager.Instance;
