@@ -18,6 +18,7 @@ public abstract class Game : IDisposable
     {
         Console.SetOut(Output);
         PlayerPrefs.SetInt("LevelUnlocked", 1);
+        Host.Webcam(new Color32[640 * 480]);
         Scenes.Register();
     }
 
