@@ -107,5 +107,8 @@ public class WaveTests : Game
         Assert.True(Count("Rocket(Clone)") > 0);
         Play("wait 9");
         Assert.NotNull(GameObject.Find("CameraTutorial"));
+        Assert.True(unit == null);
+        Assert.Equal("Idle", Host.State(mech.GetComponent<Animator>()));
+        Assert.False(Utils.GetChild(mech.transform, "MuzzleFlashLeft", true).gameObject.activeSelf);
     }
 }
