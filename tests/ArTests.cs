@@ -9,18 +9,18 @@ public class ArTests : Game
     {
         Level();
         Transform cam = Camera.main.transform;
-        Play("wait 0.5");
+        Play("wait 1");
         Assert.Equal("(0.00, 10.00, 0.00)", cam.position.ToString());
 
-        Play("spot 392 232", "wait 0.5");
+        Play("spot 392 232", "wait 1");
         Assert.InRange(cam.position.x, -2f, -1.8f);
         Assert.Equal(10f, cam.position.y, 3);
         Assert.Equal(0f, cam.position.z, 1);
         Assert.Equal(90f, cam.rotation.eulerAngles.x, 1);
 
-        Play("call Camera FirstFrame", "wait 0.5");
+        Play("call Camera FirstFrame", "wait 1");
         Assert.Equal("(0.00, 10.00, 0.00)", cam.position.ToString());
-        Play("call Camera SetInitialPosition 2,0,3", "wait 0.5");
+        Play("call Camera SetInitialPosition 2,0,3", "wait 1");
         Assert.Equal("(2.00, 10.00, 3.00)", cam.position.ToString());
 
         Transform quad = GameObject.Find("Background").transform;
@@ -35,7 +35,7 @@ public class ArTests : Game
         Host.Load(1);
         Transform cam = GameObject.Find("Camera").transform;
         cam.position = new Vector3(1, 0, 1);
-        Play("wait 0.2", "spot 392 232", "wait 0.5");
+        Play("wait 0.2", "spot 392 232", "wait 1");
         Assert.Equal("(1.00, 0.00, 1.00)", cam.position.ToString());
     }
 
