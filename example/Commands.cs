@@ -51,7 +51,7 @@ public static class Commands
         GameObject go = Host.Objects.Where(o => o.name == objectName).OrderBy(o => !o.activeInHierarchy).FirstOrDefault()
             ?? throw new ArgumentException("no object " + objectName);
         int count = arg == null ? 0 : 1;
-        foreach (object target in new object[] { go }.Concat(go.GetComponentsInChildren<Component>().Where(c => c.gameObject == go)))
+        foreach (object target in new object[] { go }.Concat(ComponentsOf(go)))
         {
             MethodInfo m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(mi => mi.Name == method && mi.GetParameters().Length == count);
@@ -63,6 +63,8 @@ public static class Commands
         }
         throw new ArgumentException("no method " + method + " on " + objectName);
     }
+
+    static IEnumerable<Component> ComponentsOf(GameObject go) => go.GetComponentsInChildren<Component>().Where(c => c.gameObject == go);
 
     static object Arg(Type type, string arg)
     {
@@ -103,7 +105,7 @@ public static class Commands
             Vector3 scale = go.transform.localScale;
             if (scale.x != 1f || scale.y != 1f || scale.z != 1f)
                 s += " scale " + scale;
-            foreach (Component c in go.GetComponentsInChildren<Component>().Where(c => c.gameObject == go))
+            foreach (Component c in ComponentsOf(go))
             {
                 s += c switch
                 {
