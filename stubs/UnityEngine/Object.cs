@@ -53,7 +53,6 @@ namespace UnityEngine
             }
             foreach (GameObject go in newRoot.Hierarchy())
             {
-                go.isPrefab = false;
                 Host.objects.Add(go);
                 foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>())
                     b.started = false;
@@ -86,7 +85,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal List<Component> components = new List<Component>();
-        internal bool active = true, isPrefab;
+        internal bool active = true;
         public Transform transform { get; private set; }
 
         // A RectTransform among the types replaces the Transform, as for UI objects.
