@@ -95,6 +95,12 @@ public class LevelTests : Game
         Vector3 second = Host.Objects.Last(o => o.name == "Vanguard(Clone)").transform.position;
         Assert.Equal(-2, second.x, 2);
         Assert.Equal(-3, second.z, 2);
+
+        // An upgrade takes the spawn bar and the rally point away with the old building.
+        GameObject.Find("Barracks(Clone)").GetComponent<Building>().NextUpgrade = Scenes.Prefabs["Barracks"];
+        Play("click 4 2 0", "call BarracksPanel Upgrade", "wait 0.1");
+        Assert.Single(Host.Objects, o => o.name == "TargetPoint");
+        Assert.Single(Host.Objects, o => o.name == "SpawnBar(Clone)");
     }
 
     [Fact]

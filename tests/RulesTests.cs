@@ -68,6 +68,15 @@ public class RulesTests : Game
         Assert.Null(GameObject.Find("HealthBar(Clone)"));
         Assert.False(Manager.IsBuilt(BuildingType.CommandCenter));
         Assert.Equal(225, Manager.Energy, 0);
+
+        // Without a health bar, both kinds die all the same.
+        GameObject walker = Add("EnemyVanguard", 6, 6), flyer = Add("EnemyAirFighter", -6, 6);
+        walker.GetComponent<Health>().HealthBar = flyer.GetComponent<Health>().HealthBar = null;
+        Play("wait 0.1");
+        walker.GetComponent<Health>().ReceiveDamage(100);
+        flyer.GetComponent<Health>().ReceiveDamage(100);
+        Play("wait 2.6");
+        Assert.True(walker == null && flyer == null);
     }
 
     [Fact]
@@ -97,6 +106,37 @@ public class RulesTests : Game
         Assert.Same(enemy, unit.GetComponent<Character>().GetEnemy());
         Assert.Equal("Shoot", Host.State(enemy.GetComponent<Animator>()));
         Assert.InRange(Vector3.Distance(unit.transform.position, enemy.transform.position), 2.9f, 3.1f);
+    }
+
+    [Fact]
+    public void ATargetThatLeavesRangeIsDroppedOrFollowedButNeverShotFromAfar()
+    {
+        Level();
+        Build("CommandCenter", -8, -8);
+        GameObject cannon = Build("LightCannon", 8, -8);
+        GameObject first = Add("EnemyVanguard", 8, -5), second = Add("EnemyVanguard", 12, -8);
+        Play("wait 0.1");
+        Assert.Same(first, cannon.GetComponent<Character>().GetEnemy());
+        first.transform.position = new Vector3(8, 0, 6);
+        Play("wait 0.1");
+        Assert.Same(second, cannon.GetComponent<Character>().GetEnemy());
+        second.transform.position = new Vector3(12, 0, 6);
+        Play("wait 0.1");
+        Assert.Null(cannon.GetComponent<Character>().GetEnemy());
+
+        GameObject unit = Add("Vanguard", 0, 0), near = Add("EnemyVanguard", 0, 2.5f), other = Add("EnemyVanguard", 2.8f, 0);
+        Play("wait 0.1");
+        Assert.Same(near, unit.GetComponent<Character>().GetEnemy());
+        near.transform.position = new Vector3(0, 0, 8);
+        Play("wait 0.1");
+        Assert.Same(other, unit.GetComponent<Character>().GetEnemy());
+
+        // An attacker keeps its target and walks after it, though another one is within reach.
+        Add("Vanguard", 4, 0);
+        unit.transform.position = new Vector3(0, 0, -8);
+        Play("wait 0.1");
+        Assert.Same(unit, other.GetComponent<Character>().GetEnemy());
+        Assert.Equal("Walk", Host.State(other.GetComponent<Animator>()));
     }
 
     [Fact]

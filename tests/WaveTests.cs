@@ -33,8 +33,9 @@ public class WaveTests : Game
     {
         Level();
         GameObject a = Add("Vanguard", 0, 0), inWay = Add("Vanguard", 0.5f, 2), behind = Add("Vanguard", 0.5f, -2), onLine = Add("Vanguard", 0, 3);
-        Play("wait 0.1", "call Camera FreeWay Vanguard(Clone)", "wait 1");
-        Assert.Equal("(0.50, 0.00, 3.00)", inWay.transform.position.ToString());
+        Play("wait 0.1", "call Camera FreeWay Vanguard(Clone)", "wait 1.2");
+        // One step forward, then one to a random side.
+        Assert.Equal(1f, Vector3.Distance(inWay.transform.position, new Vector3(0.5f, 0, 3)), 2);
         Assert.Equal("(0.50, 0.00, -2.00)", behind.transform.position.ToString());
         Assert.Equal("(0.00, 0.00, 3.00)", onLine.transform.position.ToString());
     }

@@ -211,7 +211,16 @@ public class Building : MonoBehaviour
             GameManager.Instance.AddBuilding(upg);
             GameManager.Instance.Energy -= costDelta;
 
-            // The health bar is a separate object, so it must be destroyed explicitly.
+            // The spawn bar, the detached target point and the health bar are separate objects,
+            // so they must be destroyed explicitly, as in Destroy.
+            if (SpawnBar != null)
+            {
+                Destroy(SpawnBar.gameObject);
+            }
+            if (TargetPoint != null)
+            {
+                Destroy(TargetPoint.gameObject);
+            }
             Destroy(GetComponent<Health>().HealthBar.gameObject);
             Destroy(gameObject);
         }

@@ -90,6 +90,11 @@ public class CameraPose : MonoBehaviour {
     private Vector3 InitialCamPos;
 
     private Matrix4x4 Pose;
+    // Guards Pose: the worker writes it and Update copies it, each whole, under this lock.
+    private readonly object PoseLock = new object();
+    // Counts calls of the public FirstFrame, so the worker can tell that one came during its own
+    // native FirstFrame call.
+    private int FirstFrameRequests;
 
     private Color32[] ImagePixels;
 
@@ -142,18 +147,24 @@ public class CameraPose : MonoBehaviour {
             }
             if (!InitedFirstFrame)
             {
+                int requests = FirstFrameRequests;
                 FirstFrame(WebcamManager.Instance.GetWidth(),
                     WebcamManager.Instance.GetHeight(),
                     WebcamManager.Instance.GetScaling(),
                     GetImagePtr());
-                InitedFirstFrame = true;
+                // A request that came meanwhile keeps it false, so its frame relocalises again.
+                InitedFirstFrame = requests == FirstFrameRequests;
             }
             else
             {
-                ComputePose(WebcamManager.Instance.GetWidth(),
+                Matrix3x4 pose = ComputePose(WebcamManager.Instance.GetWidth(),
                     WebcamManager.Instance.GetHeight(),
                     WebcamManager.Instance.GetScaling(),
-                    GetImagePtr()).copyTo(ref Pose);
+                    GetImagePtr());
+                lock (PoseLock)
+                {
+                    pose.copyTo(ref Pose);
+                }
             }
             // Releases the pin taken in GetImagePtr once the native call has returned.
             HandlePixels.Free();
@@ -203,6 +214,7 @@ public class CameraPose : MonoBehaviour {
         InitialCamPos = new Vector3();
 
         ImagePixels = WebcamManager.Instance.GetTexture().GetPixels32();
+        FirstFrameRequests++;
         NotifyWork();
     }
 
@@ -216,8 +228,13 @@ public class CameraPose : MonoBehaviour {
     void Update () {
         if (InitedFirstFrame)
         {
+            Matrix4x4 pose;
+            lock (PoseLock)
+            {
+                pose = Pose;
+            }
             // Skips NaN results and the initial all-zero Pose, which has no translation.
-            if (!isNan(ref Pose) && !isIdentity (ref Pose))
+            if (!isNan(ref pose) && !isIdentity (ref pose))
             {
                 float scale = 1.0f;
                 if (Application.isMobilePlatform)
@@ -227,12 +244,12 @@ public class CameraPose : MonoBehaviour {
                     scale = -1.0f;
                 }
 
-                Vector3 scale2 = ExtractScaleFromMatrix(ref Pose);
-                Quaternion orient = ExtractRotationFromMatrix(ref Pose);
+                Vector3 scale2 = ExtractScaleFromMatrix(ref pose);
+                Quaternion orient = ExtractRotationFromMatrix(ref pose);
 
                 Vector3 eulerAngles = orient.eulerAngles;
                 Quaternion rot = Quaternion.Euler(new Vector3(eulerAngles.x * scale, -eulerAngles.z, -eulerAngles.y * scale));
-                Vector3 tra = new Vector3(-Pose.m03 * scale, Pose.m23, Pose.m13 * scale);
+                Vector3 tra = new Vector3(-pose.m03 * scale, pose.m23, pose.m13 * scale);
 
                 // Set the cam in portrait or landscape
                 if (Application.isMobilePlatform && Screen.orientation == ScreenOrientation.Portrait)
@@ -286,9 +303,9 @@ public class CameraPose : MonoBehaviour {
     {
         bool res = false;
 
-        // Matrix4x4 indexing is column-major, so indices 0 to 11 cover the first three columns,
-        // not the translation column.
-        for (int i = 0; i < 12 && !res; i++)
+        // Matrix4x4 indexing is column-major: indices 0 to 15 cover all four columns, the
+        // translation column included.
+        for (int i = 0; i < 16 && !res; i++)
             res = res || float.IsNaN(mat[i]);
 
         return res;

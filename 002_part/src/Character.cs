@@ -93,9 +93,8 @@ public class Character : MonoBehaviour {
                     {
                         Enemy = Enemies[0];
                     }
-                    // The distance check uses the nearest enemy, while the move and the shot aim
-                    // at the kept Enemy, and the two can differ.
-                    if (Vector3.Distance(Enemies[0].transform.position, transform.position) > Range)
+                    // The kept Enemy is approached until it is within Range, then shot.
+                    if (Vector3.Distance(Enemy.transform.position, transform.position) > Range)
                     {
                         move.SetTargetPos(Enemy.transform.position);
                     }
@@ -113,7 +112,8 @@ public class Character : MonoBehaviour {
             {
                 if (Enemies.Count > 0)
                 {
-                    if (Enemy == null)
+                    // An Enemy that has left Range gives way to the nearest one within it.
+                    if (Enemy == null || !Enemies.Contains(Enemy))
                     {
                         Enemy = Enemies[0];
                     }
@@ -127,11 +127,11 @@ public class Character : MonoBehaviour {
             }
         }  else
         {
-            // Without a Movable, Enemy is never cleared here. It is replaced only once it compares
-            // equal to null.
-            if (Enemy == null && Enemies.Count > 0)
+            // Without a Movable, Enemy is replaced once it compares equal to null or has left
+            // Range, and cleared when no enemy is within it.
+            if (Enemy == null || !Enemies.Contains(Enemy))
             {
-                Enemy = Enemies[0];
+                Enemy = Enemies.Count > 0 ? Enemies[0] : null;
             }
         }
     }

@@ -264,7 +264,7 @@ public class GameManager : MonoBehaviour
         {
             if (obj != go)
             {
-                Vector3 rand = new Vector3(Random.Range(0, 1), 0, Random.Range(0, 1));
+                Vector3 rand = new Vector3(Random.Range(0f, 1f), 0, Random.Range(0f, 1f));
                 MoveDirection(go, go.transform.forward + rand.normalized, 1.0f);
             }
         }
@@ -523,8 +523,8 @@ public class GameManager : MonoBehaviour
 
             Rocket rocketComp = rocket.GetComponent<Rocket>();
 
-            float px = (Random.Range(0, 1) * 2 - 1);
-            float pz = (Random.Range(0, 1) * 2 - 1);
+            float px = (Random.Range(0f, 1f) * 2 - 1);
+            float pz = (Random.Range(0f, 1f) * 2 - 1);
 
             if (onNavMesh)
                 rocketComp.Init(hit.point, rocket.transform.forward * 5.0f, new Vector3(px, -10.0f, pz), chMain.Team);

@@ -91,12 +91,18 @@ public class Health : MonoBehaviour
 
                 movable.SetDead();
 
-                Destroy(HealthBar.gameObject, 2.5f);
+                if (HealthBar != null)
+                {
+                    Destroy(HealthBar.gameObject, 2.5f);
+                }
                 Destroy(gameObject, 2.5f);
             }
             else
             {
-                Destroy(HealthBar.gameObject);
+                if (HealthBar != null)
+                {
+                    Destroy(HealthBar.gameObject);
+                }
                 Destroy(gameObject);
             }
 

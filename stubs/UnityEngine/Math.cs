@@ -295,6 +295,8 @@ namespace UnityEngine
         static readonly System.Random Generator = new System.Random(1);
 
         public static int Range(int min, int max) => max <= min ? min : Generator.Next(min, max);
+
+        public static float Range(float min, float max) => min + (float)Generator.NextDouble() * (max - min);
     }
 
     public static class Time
