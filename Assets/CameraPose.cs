@@ -8,7 +8,6 @@
  */
 using UnityEngine;
 using System.Runtime.InteropServices;
-using System.Runtime;
 using System;
 using System.Threading;
 
@@ -77,7 +76,7 @@ public class CameraPose : MonoBehaviour {
     /// Pins ImagePixels during each native call so the garbage collector cannot move the array
     /// while native code reads it.
     /// </summary>
-    private System.Runtime.InteropServices.GCHandle HandlePixels;
+    private GCHandle HandlePixels;
 
     /// <summary>
     /// Written by the worker thread and read by Update. Update neither applies poses nor requests
@@ -187,22 +186,22 @@ public class CameraPose : MonoBehaviour {
         float frameWidth = WebcamManager.Instance.GetWidthAdjusted();
         float frameHeight = WebcamManager.Instance.GetHeightAdjusted();
 
-        float fovHUnity = Camera.main.fieldOfView * Mathf.Deg2Rad;
+        float fovV = Camera.main.fieldOfView * Mathf.Deg2Rad;
         // Camera.fieldOfView is Unity's vertical angle, so it is widened by the frame aspect. For
         // a 640x480 frame and 60°: tan(30°)=0.577, times 1.333 gives 0.770, so fovH =
         // 2·atan(0.770) ≈ 1.313 rad.
-        float fovH = 2.0f * Mathf.Atan(Mathf.Tan(fovHUnity / 2) * frameWidth / frameHeight);
-        // Despite its name, this is a focal length in pixels: 320/0.770 ≈ 415.7. Fx comes out the
-        // same, 240/0.577 ≈ 415.7, for square pixels.
-        float fovV = frameWidth / 2.0f / Mathf.Tan(fovH / 2.0f);
-        float Fx = frameHeight / 2f / Mathf.Tan(fovHUnity/ 2);
+        float fovH = 2.0f * Mathf.Atan(Mathf.Tan(fovV / 2) * frameWidth / frameHeight);
+        // The focal lengths in pixels: fx = 320/0.770 ≈ 415.7; fy comes out the same,
+        // 240/0.577 ≈ 415.7, for square pixels.
+        float fx = frameWidth / 2.0f / Mathf.Tan(fovH / 2.0f);
+        float fy = frameHeight / 2f / Mathf.Tan(fovV/ 2);
 
         float cx = frameWidth / 2.0f;
         float cy = frameHeight / 2.0f;
 
         // The camera's current height is passed as the third argument, distance.
-        Init(fovH, fovHUnity, Camera.main.transform.position.y);
-        SetIntrinsics(fovV, Fx, cx, cy);
+        Init(fovH, fovV, Camera.main.transform.position.y);
+        SetIntrinsics(fx, fy, cx, cy);
     }
 
     // New first frame ! So, indicates we should relocalize next !
@@ -236,20 +235,20 @@ public class CameraPose : MonoBehaviour {
             // Skips NaN results and the initial all-zero Pose, which has no translation.
             if (!isNan(ref pose) && !isIdentity (ref pose))
             {
-                float scale = 1.0f;
+                float sign = 1.0f;
                 if (Application.isMobilePlatform)
                 {
                     // On mobile the sign of the x and z axes is flipped, both for the rotation and
                     // for the translation.
-                    scale = -1.0f;
+                    sign = -1.0f;
                 }
 
-                Vector3 scale2 = ExtractScaleFromMatrix(ref pose);
+                Vector3 scale = ExtractScaleFromMatrix(ref pose);
                 Quaternion orient = ExtractRotationFromMatrix(ref pose);
 
                 Vector3 eulerAngles = orient.eulerAngles;
-                Quaternion rot = Quaternion.Euler(new Vector3(eulerAngles.x * scale, -eulerAngles.z, -eulerAngles.y * scale));
-                Vector3 tra = new Vector3(-pose.m03 * scale, pose.m23, pose.m13 * scale);
+                Quaternion rot = Quaternion.Euler(new Vector3(eulerAngles.x * sign, -eulerAngles.z, -eulerAngles.y * sign));
+                Vector3 tra = new Vector3(-pose.m03 * sign, pose.m23, pose.m13 * sign);
 
                 // Set the cam in portrait or landscape
                 if (Application.isMobilePlatform && Screen.orientation == ScreenOrientation.Portrait)
@@ -281,7 +280,7 @@ public class CameraPose : MonoBehaviour {
 
                 // With unit scale and an identity rotation the subtracted term equals tra, so tra
                 // stays unchanged.
-                tra += tra - Quaternion.Inverse(rot) * new Vector3(tra.x * scale2.x, tra.y * scale2.y, tra.z * scale2.z);
+                tra += tra - Quaternion.Inverse(rot) * new Vector3(tra.x * scale.x, tra.y * scale.y, tra.z * scale.z);
                 Camera.main.transform.position = tra + InitialCamPos;
                 Camera.main.transform.localRotation = rot * InitialCamRotation;
             }
@@ -334,12 +333,12 @@ public class CameraPose : MonoBehaviour {
         return Quaternion.LookRotation(forward, upwards);
     }
 
-    Vector3 ExtractScaleFromMatrix(ref Matrix4x4 Pose)
+    Vector3 ExtractScaleFromMatrix(ref Matrix4x4 matrix)
     {
         return new Vector3(
-            Pose.GetColumn(0).magnitude,
-            Pose.GetColumn(1).magnitude,
-            Pose.GetColumn(2).magnitude
+            matrix.GetColumn(0).magnitude,
+            matrix.GetColumn(1).magnitude,
+            matrix.GetColumn(2).magnitude
             );
     }
 
