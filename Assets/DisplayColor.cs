@@ -29,9 +29,9 @@ public class DisplayColor : MonoBehaviour {
         float height = 2 * distance * Mathf.Tan(Camera.main.fieldOfView / 2 * Mathf.Deg2Rad) ;
 
         // Now also adjust width with aspect ratio
-        float width = 1.0f;
-        float height2 = 1.0f;
-        float width2 = 1.0f;
+        float mirror = 1.0f;
+        float aspectY = 1.0f;
+        float aspectX = 1.0f;
         if (Application.isMobilePlatform)
         {
             if (Screen.orientation == ScreenOrientation.Portrait)
@@ -39,21 +39,21 @@ public class DisplayColor : MonoBehaviour {
                 // In portrait the quad is turned 90° around z, so the aspect factor moves to its
                 // local y axis.
                 Orientation = Quaternion.Euler(new Vector3(0f, 0f, 90f));
-                height2 = Camera.main.aspect;
+                aspectY = Camera.main.aspect;
             } else
             {
-                width2 = Camera.main.aspect;
+                aspectX = Camera.main.aspect;
                 Orientation = Quaternion.identity;
             }
             // On mobile both scale axes are negated, which mirrors the image on both axes.
-            width = -1f;
+            mirror = -1f;
         } else
         {
-            width2 = Camera.main.aspect;
+            aspectX = Camera.main.aspect;
         }
 
         transform.rotation = Camera.main.transform.rotation * InitialRotation * Orientation;
-        transform.localScale = new Vector3(height * width2 * width, height * height2 * width, 1f);
+        transform.localScale = new Vector3(height * aspectX * mirror, height * aspectY * mirror, 1f);
 
         // Reassigns the texture every frame, so it follows whatever texture WebcamManager
         // currently returns.
