@@ -16,7 +16,7 @@ public class DemoSceneCode : UnityEngine.MonoBehaviour
 
     public virtual void Start()
     {
-        UnityEngine.Transform spawnedEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+        UnityEngine.Object.Instantiate(Effect[i], UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
     }
 
     public virtual void Update()
@@ -26,18 +26,18 @@ public class DemoSceneCode : UnityEngine.MonoBehaviour
         {
             if (i <= 0) i = 9;
             else i--;
-            UnityEngine.Transform previousEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+            UnityEngine.Object.Instantiate(Effect[i], UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
         }
         if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.X))
         {
             if (i < 9) i++;
             else i = 0;
-            UnityEngine.Transform nextEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+            UnityEngine.Object.Instantiate(Effect[i], UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
         }
 
         if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.C))
         {
-            UnityEngine.Transform replayedEffect = (UnityEngine.Transform)UnityEngine.Object.Instantiate(Effect[i], new UnityEngine.Vector3(0, 0, 0), UnityEngine.Quaternion.identity);
+            UnityEngine.Object.Instantiate(Effect[i], UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
         }
     }
 }

@@ -12,11 +12,6 @@ public class Health : MonoBehaviour
 
     bool Dead;
 
-
-    public Health()
-    {
-    }
-
 	void Start () 
     {
         Height = this.GetComponent<BoxCollider>().bounds.size.y;

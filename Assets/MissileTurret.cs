@@ -30,7 +30,6 @@ public class MissileTurret : MonoBehaviour {
                 GameObject rocket = (GameObject)Instantiate(Rocket, rack.position + rack.forward * 0.5f, rack.rotation);
 
                 GameObject enemy = enemies[Random.Range(0, enemies.Count)];
-                BoxCollider collider = enemy.GetComponent<BoxCollider>();
 
                 Rocket rocketComp = rocket.GetComponent<Rocket>();
                 rocketComp.Init(enemy.transform, rocket.transform.forward * 10.0f,
