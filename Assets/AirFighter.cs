@@ -54,9 +54,9 @@ public class AirFighter : MonoBehaviour
                 Targets.Add(this.transform.position);
                 Targets.Add(P1);
 
-                Vector3 tmp = (P1 - this.transform.position).normalized;
-                Quaternion tmp2 = Quaternion.Euler(0, 45, 0);
-                Targets.Add(P1 + (tmp2 * tmp * 5.0f));
+                Vector3 toEnemy = (P1 - this.transform.position).normalized;
+                Quaternion turn = Quaternion.Euler(0, 45, 0);
+                Targets.Add(P1 + (turn * toEnemy * 5.0f));
             }
 
             // fire rockets

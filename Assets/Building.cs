@@ -31,7 +31,7 @@ public class Building : MonoBehaviour
     private float Height;
     private float MaxHeight;
     private GameObject Menu;
-    private GameObject DestroyEffect;
+    private GameObject FireEffect;
     private Transform Spawnpoint;
     private GameObject IncreaseSupply;
     private GameObject IncreaseEnergy;
@@ -59,14 +59,13 @@ public class Building : MonoBehaviour
             TargetPoint.gameObject.SetActive(false);
         }
 
-        this.DestroyEffect = transform.FindChild("Fire").gameObject;
-        this.DestroyEffect.SetActive(false);
+        this.FireEffect = transform.FindChild("Fire").gameObject;
+        this.FireEffect.SetActive(false);
 
         // The normal shader is saved before the build shader replaces it, so construction can
         // restore it.
         RunShader = GetComponent<Renderer>().material.shader;
-        Shader shed = Shader.Find("Custom/Builder");
-        Utils.SetShaderInChildren(gameObject, shed);
+        Utils.SetShaderInChildren(gameObject, Shader.Find("Custom/Builder"));
         Height = 0.0f;
         IsBuilding = true;
         Utils.SetShaderParamInChildren(gameObject, "_Height", Height);
@@ -159,7 +158,7 @@ public class Building : MonoBehaviour
         }
         
         Health hl = GetComponent<Health>();
-        this.DestroyEffect.SetActive(hl.GetPercent() < 0.75f);
+        this.FireEffect.SetActive(hl.GetPercent() < 0.75f);
         if(hl.GetPercent() < 1.0f)
         {
             // Below full health the building regains 4 health units per second.

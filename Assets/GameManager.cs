@@ -366,9 +366,9 @@ public class GameManager : MonoBehaviour
         {
             float dx = hit.position.x - point.x;
             float dz = hit.position.z - point.z;
-            float dir = Mathf.Sqrt(dx * dx + dz * dz);
+            float distance = Mathf.Sqrt(dx * dx + dz * dz);
 
-            return dir < 0.01f;
+            return distance < 0.01f;
         }
 
         return false;
