@@ -101,7 +101,7 @@ public class Building : MonoBehaviour
             // Each building clones the bar prefab so it has its own bar under HealthBars.
             SpawnBar = Instantiate<Slider>(SpawnBar);
             SpawnBar.transform.SetParent(healthbars.transform);
-            SpawnBar.transform.localScale = new Vector3(1, 1, 1);
+            SpawnBar.transform.localScale = Vector3.one;
             SpawnBar.gameObject.SetActive(false);
         }
 	}

@@ -58,7 +58,7 @@ public class Cannon : MonoBehaviour
                 // from FromRot finishes after one second.
                 RotationTime += Time.deltaTime;
                 Quaternion toRot = Quaternion.LookRotation(dir, Tower.transform.up) *
-                    Quaternion.AngleAxis(90, new Vector3(0f, 1f, 0f));
+                    Quaternion.AngleAxis(90, Vector3.up);
                 Tower.transform.localRotation = Quaternion.Lerp(FromRot, toRot, RotationTime);
             }
            
@@ -69,7 +69,7 @@ public class Cannon : MonoBehaviour
 
             // Do a rotation on the tower
             Quaternion additionalRotation = Quaternion.AngleAxis(RotationSpeed * Time.deltaTime,
-                new Vector3(0f, 1f, 0f));
+                Vector3.up);
             Tower.transform.localRotation *= additionalRotation;
 
             // Reset Time

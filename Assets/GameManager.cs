@@ -475,7 +475,7 @@ public class GameManager : MonoBehaviour
                     }
                     else if (buildPanel.SelectedObject != null)
                     {
-                        Quaternion rot = Quaternion.FromToRotation(new Vector3(0.0f, 1.0f, 0.0f), hit.normal);
+                        Quaternion rot = Quaternion.FromToRotation(Vector3.up, hit.normal);
 						GameObject go = (GameObject)Instantiate(buildPanel.SelectedObject, 
 							new Vector3(hit.point.x, hit.point.y + buildPanel.SelectedObject.transform.position.y, hit.point.z), rot);
 
@@ -536,8 +536,8 @@ public class GameManager : MonoBehaviour
 
 	void UpdateCosts()
 	{
-		int ce = Mathf.Max(0, BuildingCount[(int)BuildingType.EnergyBlock]);
-		Energy += 5.0f * Mathf.Log(ce + 1) * Time.deltaTime;
+		int energyBlocks = Mathf.Max(0, BuildingCount[(int)BuildingType.EnergyBlock]);
+		Energy += 5.0f * Mathf.Log(energyBlocks + 1) * Time.deltaTime;
 		
 		EnergyText.text = "Max Energy\n" + (int)Energy;
 		WarehouseText.text = "Max Supply\n" + WarehouseUsed + "/" + Warehouse;
@@ -674,7 +674,7 @@ public class GameManager : MonoBehaviour
         SelectedObjects.Sort(new AngleComparer(target, dirRight));
         foreach (GameObject obj in SelectedObjects)
         {
-            Quaternion rot = Quaternion.AngleAxis(current, new Vector3(0.0f, 1.0f, 0.0f));
+            Quaternion rot = Quaternion.AngleAxis(current, Vector3.up);
             Vector3 dir = rot * dirTotal;
 
             Vector3 newTarget = target - dir * radius + dirTotal * radius;

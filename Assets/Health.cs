@@ -25,7 +25,7 @@ public class Health : MonoBehaviour
 
             HealthBar = Instantiate(HealthBar);
             HealthBar.transform.SetParent(healthBars.transform, false);
-            HealthBar.transform.localScale = new Vector3(1, 1, 1);
+            HealthBar.transform.localScale = Vector3.one;
 
             RectTransform rt = HealthBar.GetComponent<RectTransform>();
 
